@@ -43,7 +43,7 @@ public class BootManager
     internal static bool BCDBootGPT(int diskIndex)
     {
         var diskDrives = WMI.GetDrive(diskIndex);
-        var bootableDrives = Util.GetBootableDrives(false, diskDrives);
+        var bootableDrives = Util.GetBootableDrives(true, diskDrives);
         // 부팅가능한 윈도우 드라이브를 찾는다.
         if (bootableDrives.Count > 0)
         {
