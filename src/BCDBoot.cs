@@ -11,7 +11,7 @@ internal class BCDBoot
     {
         try
         {
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.UseShellExecute = false;
             p.StartInfo.FileName = "bcdboot.exe";
             // e.g. window "D:" and system "S:" give "D:\Windows /s S: /l ko-kr"; GPT adds "/f

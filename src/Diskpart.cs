@@ -65,7 +65,7 @@ internal class Diskpart
         try
         {
             File.WriteAllText(path, script);
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.UseShellExecute = false;
             p.StartInfo.FileName = "DISKPART";
             p.StartInfo.Arguments = $"/s \"{path}\"";
