@@ -96,8 +96,9 @@ internal class WMI
             foreach (ManagementObject mo in mos.Get())
             {
                 // Drive is the CD-ROM's letter such as "E:", added so GetFreeDriveLetters won't
-                // hand it out.
-                list.Add(mo["Drive"].ToString());
+                // hand it out; a drive without a letter is skipped.
+                if (mo["Drive"] != null)
+                    list.Add(mo["Drive"].ToString());
             }
         }
         catch
