@@ -80,9 +80,9 @@ public class BootManager
                 // 부팅정보를 수정할 드라이브 문자
                 string bootLetter = "";
                 // With a blank letter column the first word falls on a later column, e.g. a row
-                // with no letter and no label yields "FAT32", so the volume needs a temporary
-                // letter.
-                if (letter.Contains("FAT3"))
+                // with no letter yields its label or "FAT32", so any word that isn't a single
+                // letter means the volume needs a temporary letter.
+                if (letter.Length != 1)
                 {
                     // 임시로 드라이브 문자 할당
                     assigned = true;

@@ -52,6 +52,16 @@ public class BootManagerTests
     }
 
     [Fact]
+    public void GptRepairLendsALetterToALabelledEfiVolume()
+    {
+        using (new Machine("0 GPT 1 C NTFS -; 0 GPT 2 - FAT32 SYSTEM", Efi, @"Volume2\EFI\Microsoft\Boot\"))
+        {
+            Assert.True(BootManager.SetupBoot(true, 0));
+            Assert.Equal(@"C:\Windows", File.ReadAllText(EfiStore).Trim());
+        }
+    }
+
+    [Fact]
     public void GptRepairNamesEveryWindowsDrive()
     {
         using (new Machine(GptDisk + "; 0 GPT 3 D NTFS -", Efi, @"D:\Windows\system32\winload.efi", @"Volume2\EFI\Microsoft\Boot\"))
