@@ -8,7 +8,7 @@ public class BootManagerTests
     const string EfiStore = @"Volume2\EFI\Microsoft\Boot\BCD";
 
     [Fact]
-    public void Job1_PartitionStyle()
+    public void PartitionStyle()
     {
         using (new Machine("0 GPT 1 C NTFS -; 1 MBR 2 D NTFS -"))
         {
@@ -19,7 +19,7 @@ public class BootManagerTests
     }
 
     [Fact]
-    public void Job2_BootableDrivesNeedTheLayoutsLoaderOnTheDisk()
+    public void BootableDrivesNeedTheLayoutsLoaderOnTheDisk()
     {
         using (new Machine("0 GPT 1 C NTFS -; 1 MBR 2 D NTFS -; 2 GPT 3 E NTFS -; 3 MBR 4 F NTFS -",
             Efi, @"D:\Windows\system32\winload.exe", @"E:\Windows\system32\winload.exe", @"F:\Windows\"))
@@ -39,7 +39,7 @@ public class BootManagerTests
     }
 
     [Fact]
-    public void Job3_GptRepair()
+    public void GptRepair()
     {
         using (new Machine(GptDisk, Efi, @"Volume2\EFI\Microsoft\Boot\", EfiStore))
         {
@@ -108,7 +108,7 @@ public class BootManagerTests
     }
 
     [Fact]
-    public void Job4_MbrRepair()
+    public void MbrRepair()
     {
         using (new Machine("1 MBR 3 D NTFS -", @"D:\Windows\system32\winload.exe", @"D:\Boot\", @"D:\Boot\BCD"))
         {
