@@ -49,7 +49,7 @@ internal class WMI
         var list = new List<string>();
         try
         {
-            string strQuery = $"SELECT * FROM Win32_DiskDrive";
+            string strQuery = "SELECT * FROM Win32_DiskDrive";
             // A negative index, the default, drops the filter and collects letters from every
             // disk.
             if (diskIndex >= 0)
@@ -91,7 +91,7 @@ internal class WMI
         var list = new List<string>();
         try
         {
-            string strQuery = string.Format($"SELECT * FROM Win32_CDROMDrive");
+            string strQuery = "SELECT * FROM Win32_CDROMDrive";
             var mos = new ManagementObjectSearcher(strQuery);
             foreach (ManagementObject mo in mos.Get())
             {
