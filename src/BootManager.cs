@@ -133,12 +133,12 @@ public class BootManager
                     BCDBoot.Execute(true, targetDrive, windows);
 
                 // 드라이브 문자를 제거함
-                bool result2 = File.Exists(bcd);
-                // result2 was taken while the letter still existed, because bcd is a path under
+                bool bcdExists = File.Exists(bcd);
+                // bcdExists was taken while the letter still existed, because bcd is a path under
                 // that letter.
                 if (assigned)
                     Diskpart.RemoveLetter(volume, bootLetter);
-                return result2;
+                return bcdExists;
             }
         }
         // Reached when the disk has no Windows drive or no FAT32 volume holds the boot folder.
