@@ -169,8 +169,7 @@ public class BootManager
 
                 // As on the GPT path, success is judged only by BCD existing after the runs, not
                 // by bcdboot's output.
-                bool result = File.Exists(bcd);
-                return result;
+                return File.Exists(bcd);
             }
         }
         return false;
